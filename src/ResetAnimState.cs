@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ResetAnimState : StateMachineBehaviour {
+
+	/// <summary>
+	/// On leaving the state it returns PlayerMotion to Idle and unfreezes the object named
+	/// "Player".
+	/// </summary>
+	private void OnStateExit(Animator animator)
+    {
+        animator.SetInteger("PlayerMotion", 0);
+        GameObject.Find("Player").SendMessage("Freeze", false);
+        
+    }
+}

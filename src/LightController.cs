@@ -218,7 +218,7 @@ public class LightController : MonoBehaviour
         {
             // Every child of AllElectroSockets needs an ElectroSocketScript, or this lookup
             // throws.
-            if (electroSocketBase.gameObject.GetComponent<ElectroSocketScript>().socketMode == ElectroSocketScript.Electrics.gets_power)
+            if (electroSocketBase.gameObject.GetComponent<ElectroSocketScript>().socketMode == ElectroSocketScript.SocketMode.G_OUT)
                 electroSocketBase.SendMessage("Power", areOn);
         }
         foreach (LightSocketScript lightSocket in staticLightSockets)

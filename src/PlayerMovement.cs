@@ -108,7 +108,7 @@ public class PlayerMovement : MonoBehaviour {
                     rb2d.MovePosition(playerState.path.Move(direction * climbSpeed));
 
                 } else {
-                    if (playerState.local == PlayerState.Local.grounded) {
+                    if (playerState.local == PlayerState.Local.onGround) {
                         if (!playerState.SetAnimation(playerActions.pickUp == null ? 2 : 3, 1)) return;
 
                         if (Input.GetAxis("Horizontal") < -0.1) {

@@ -63,15 +63,14 @@ public class ElectroSocketScript : MonoBehaviour {
 		// The sparks are made before PlugIn runs, because PlugIn disables their renderer.
 		fx = Instantiate(sparks, transform.position + new Vector3(0f,0f,-.5f), transform.rotation, transform);
 
-		// playerActions is still unassigned at this point, yet PlugIn writes to it, so a
-		// pre-placed plug needs the lookups below to run first.
+		gameManager = GameObject.Find("Game Manager");
+		playerActions = GameObject.Find("Player").GetComponent<PlayerActions>();
+		Lights = GameObject.Find("GlobalLightManager").GetComponent<LightController>();
+
 		if(plugInside != null) {
 			PlugIn(plugInside);
 		}
 
-		gameManager = GameObject.Find("Game Manager");
-		playerActions = GameObject.Find("Player").GetComponent<PlayerActions>();
-		Lights = GameObject.Find("GlobalLightManager").GetComponent<LightController>();
 		highlight = transform.Find("Highlight").gameObject;
 
 		// The highlight's alpha as authored in the scene becomes the ceiling for the fade.

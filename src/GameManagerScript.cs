@@ -72,9 +72,8 @@ public class GameManagerScript : MonoBehaviour {
 			resetNow = false;
 		}
 	
-		// Written every frame, which also overrides the 0 set by TogglePause on the following
-		// frame.
-		Time.timeScale = gameTime;
+		// Written every frame; while paused it stays at the 0 that TogglePause set.
+		Time.timeScale = gamePaused ? 0 : gameTime;
 
 		// Pause toggles only once per press of Start; holding the button doesn't repeat it.
 		if(Input.GetButtonUp("Start")) buttonWasUp = true;

@@ -246,9 +246,8 @@ public class PathMesh2DScript : MonoBehaviour {
 		int diff = GetComponents<CircleCollider2D>().Length - pathNodes.Count;
 		if (diff > 0) {
 			for (int i = 0; i < diff; i++) {
-				// Each pass reads the component array again, so index i skips over entries after
-				// earlier removals; ReBuildColliders recreates all of them instead.
-				DestroyImmediate(GetComponents<CircleCollider2D>()[i]);
+				// Each pass reads the component array again, one shorter, so the first is removed.
+				DestroyImmediate(GetComponents<CircleCollider2D>()[0]);
 			}
 		} else if (diff < 0) {
 			for (int i = 0; i < Mathf.Abs(diff); i++) {

@@ -414,7 +414,6 @@ public class PlayerState : MonoBehaviour {
             }
 
         }
-        else
         {
             if (coll.gameObject.tag == "Door")
             {

@@ -6,7 +6,7 @@ public class ResetAnimState : StateMachineBehaviour {
 	/// On leaving the state it returns PlayerMotion to Idle and unfreezes the object named
 	/// "Player".
 	/// </summary>
-	private void OnStateExit(Animator animator)
+	public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         animator.SetInteger("PlayerMotion", 0);
         GameObject.Find("Player").SendMessage("Freeze", false);

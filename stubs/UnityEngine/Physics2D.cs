@@ -24,14 +24,20 @@ namespace UnityEngine
 
 		public Vector2 position { get { return transform.position; } set { MovePosition(value); } }
 
+		bool moved;
+
+		// The body is there at once, and its velocity does not move it on in this step.
 		public void MovePosition(Vector2 p)
 		{
 			transform.position = new Vector3(p.x, p.y, transform.position.z);
+			moved = true;
 		}
 
 		internal void Step(float dt)
 		{
-			if (bodyType == RigidbodyType2D.Static) return;
+			bool skip = moved;
+			moved = false;
+			if (bodyType == RigidbodyType2D.Static || skip) return;
 			float dx = (constraints & RigidbodyConstraints2D.FreezePositionX) != 0 ? 0 : velocity.x * dt;
 			float dy = (constraints & RigidbodyConstraints2D.FreezePositionY) != 0 ? 0 : velocity.y * dt;
 			if (dx != 0 || dy != 0) transform.position += new Vector3(dx, dy, 0);
@@ -45,7 +51,7 @@ namespace UnityEngine
 
 		public Rigidbody2D attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody2D>(); } }
 
-		internal Vector2 Center
+		internal virtual Vector2 Center
 		{
 			get
 			{
@@ -109,16 +115,18 @@ namespace UnityEngine
 			paths[index] = (Vector2[])points.Clone();
 		}
 
-		// Tested by the box around its points, centred on the object.
+		// Tested by the box around its points.
+		Vector2 Min { get { return new Vector2(paths.SelectMany(p => p).Min(p => p.x), paths.SelectMany(p => p).Min(p => p.y)) + offset; } }
+		Vector2 Max { get { return new Vector2(paths.SelectMany(p => p).Max(p => p.x), paths.SelectMany(p => p).Max(p => p.y)) + offset; } }
+
+		internal override Vector2 Center
+		{
+			get { Vector3 s = transform.lossyScale; Vector2 m = (Min + Max) / 2; return (Vector2)transform.position + new Vector2(m.x * s.x, m.y * s.y); }
+		}
+
 		internal override Vector2 Extents
 		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				IEnumerable<Vector2> all = paths.SelectMany(p => p);
-				float x = all.Max(p => Math.Abs(p.x + offset.x)), y = all.Max(p => Math.Abs(p.y + offset.y));
-				return new Vector2(Math.Abs(x * s.x), Math.Abs(y * s.y));
-			}
+			get { Vector3 s = transform.lossyScale; Vector2 e = (Max - Min) / 2; return new Vector2(Math.Abs(e.x * s.x), Math.Abs(e.y * s.y)); }
 		}
 
 		internal override Component Copy()

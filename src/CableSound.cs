@@ -26,6 +26,7 @@ public class CableSound : MonoBehaviour {
         {
             Destroy(GetComponent<AudioSource>());
         }
+        doesCollide = false;
 	}
 
     private void OnCollisionEnter2D(Collision2D coll)

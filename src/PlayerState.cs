@@ -538,8 +538,8 @@ public class PlayerState : MonoBehaviour {
     public bool ShineEffectDown()
     {
         if (shine == null) return true;
-        if (shine.localScale.x < minShineSize.x)
-            if (shine.localScale.y < minShineSize.y)
+        if (shine.localScale.x > minShineSize.x)
+            if (shine.localScale.y > minShineSize.y)
             {
                 shine.localScale = Vector3.Slerp(minShineSize, maxShineSize, scaler);
                 if (scaler > 0)

@@ -1,7 +1,8 @@
 // Plain stand-in for the Unity engine, not Unity's code and no physics engine: bodies move by their
 // velocity, and trigger and collision messages, raycasts and overlaps come from the overlap of
-// collider shapes (box and circle by shape, polygon by its bounds, rotation ignored). No gravity, no
-// joint solving, no collision response.
+// collider shapes (box and circle by shape, polygon by its bounds, rotation ignored); the stay
+// message comes every step of a contact, the first one included. No gravity, no joint solving, no
+// collision response.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -268,18 +269,28 @@ namespace UnityEngine
 			return Engine.ActiveObjects().SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled);
 		}
 
-		internal static bool Overlaps(Collider2D a, Collider2D b)
+		// Where a collider is, taken once per test: centre, half size, and whether it is a circle.
+		internal struct Shape
 		{
-			Vector2 d = b.Center - a.Center, ea = a.Extents, eb = b.Extents;
-			if (a.IsCircle && b.IsCircle) return d.magnitude < a.Radius + b.Radius;
-			if (a.IsCircle || b.IsCircle)
+			public Vector2 c, e;
+			public bool circle;
+			public Shape(Collider2D col) { c = col.Center; e = col.Extents; circle = col.IsCircle; }
+		}
+
+		internal static bool Overlaps(Collider2D a, Collider2D b) { return Overlaps(new Shape(a), new Shape(b)); }
+
+		static bool Overlaps(Shape a, Shape b)
+		{
+			Vector2 d = b.c - a.c;
+			if (Math.Abs(d.x) >= a.e.x + b.e.x || Math.Abs(d.y) >= a.e.y + b.e.y) return false;
+			if (a.circle && b.circle) return d.magnitude < a.e.x + b.e.x;
+			if (a.circle || b.circle)
 			{
-				Collider2D circle = a.IsCircle ? a : b, box = a.IsCircle ? b : a;
-				Vector2 c = circle.Center, bc = box.Center, be = box.Extents;
-				var closest = new Vector2(Mathf.Clamp(c.x, bc.x - be.x, bc.x + be.x), Mathf.Clamp(c.y, bc.y - be.y, bc.y + be.y));
-				return (c - closest).magnitude < circle.Radius;
+				Shape circle = a.circle ? a : b, box = a.circle ? b : a;
+				var closest = new Vector2(Mathf.Clamp(circle.c.x, box.c.x - box.e.x, box.c.x + box.e.x), Mathf.Clamp(circle.c.y, box.c.y - box.e.y, box.c.y + box.e.y));
+				return (circle.c - closest).magnitude < circle.e.x;
 			}
-			return Math.Abs(d.x) < ea.x + eb.x && Math.Abs(d.y) < ea.y + eb.y;
+			return true;
 		}
 
 		// Bodies move by their velocity; then contacts are compared with the last step's to send the
@@ -290,25 +301,28 @@ namespace UnityEngine
 				body.Step(dt);
 
 			List<Collider2D> all = Colliders().ToList();
+			Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
+			Shape[] shapes = all.Select(c => new Shape(c)).ToArray();
 			var now = new Dictionary<(Collider2D, Collider2D), bool>(new Same());
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider2D a = all[i], b = all[j];
-					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					Rigidbody2D ra = bodies[i], rb = bodies[j];
 					if (ra == null && rb == null || ra != null && ra == rb) continue;
 					if (ignoredPairs.Contains((a, b)) || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && !(ra != null && ra.bodyType == RigidbodyType2D.Dynamic || rb != null && rb.bodyType == RigidbodyType2D.Dynamic)) continue;
-					if (Overlaps(a, b)) now[(a, b)] = trigger;
+					if (Overlaps(shapes[i], shapes[j])) now[(a, b)] = trigger;
 				}
 
 			Dictionary<(Collider2D, Collider2D), bool> before = contacts;
 			contacts = now;
 			foreach (var pair in now)
 			{
-				bool known = before.TryGetValue(pair.Key, out bool wasTrigger) && wasTrigger == pair.Value;
-				Send(pair.Key, pair.Value, known ? "Stay2D" : "Enter2D");
+				if (!before.TryGetValue(pair.Key, out bool wasTrigger) || wasTrigger != pair.Value)
+					Send(pair.Key, pair.Value, "Enter2D");
+				Send(pair.Key, pair.Value, "Stay2D");
 			}
 			foreach (var pair in before)
 				if (!now.TryGetValue(pair.Key, out bool isTrigger) || isTrigger != pair.Value)

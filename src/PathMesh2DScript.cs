@@ -246,8 +246,9 @@ public class PathMesh2DScript : MonoBehaviour {
 		int diff = GetComponents<CircleCollider2D>().Length - pathNodes.Count;
 		if (diff > 0) {
 			for (int i = 0; i < diff; i++) {
-				// Each pass reads the component array again, one shorter, so the first is removed.
-				DestroyImmediate(GetComponents<CircleCollider2D>()[0]);
+				// Each pass reads the component array again, one shorter, so the first one past the
+				// nodes is removed.
+				DestroyImmediate(GetComponents<CircleCollider2D>()[pathNodes.Count]);
 			}
 		} else if (diff < 0) {
 			for (int i = 0; i < Mathf.Abs(diff); i++) {

@@ -268,6 +268,7 @@ public class JobTests
 	public void WinOpensTheDoor()
 	{
 		Level level = Play.Start();
+		level.Player.GetComponent<PlayerState>().invincible = false;
 		string output = Play.Output(() => level.LightEveryBulb());
 		Assert.Contains("Win", output);
 		level.Play("-", 60);

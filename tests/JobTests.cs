@@ -94,13 +94,9 @@ public class JobTests
 	{
 		Level level = Play.Start();
 		level.Press("space", 5);
-		level.WalkTo(7.2f);
-		level.Press("e", 30);
-		level.InteractAt(8.5f);
+		level.Carry(7.2f, 8.5f);
 		GameObject bulb = level.Bulbs[1];
-		level.WalkTo(15.1f);
-		level.Press("e", 30);
-		level.InteractAt(14.1f);
+		level.Carry(15.1f, 14.1f);
 
 		Assert.Same(bulb, level.LightSockets[1].GetComponent<LightSocketScript>().bulbInside);
 		Assert.True(bulb.GetComponent<BulbController>().isOn);
@@ -117,9 +113,7 @@ public class JobTests
 	public void GlobalLightSwitch()
 	{
 		Level level = Play.Start();
-		level.WalkTo(1.6f);
-		level.Press("e", 30);
-		level.InteractAt(3.6f);
+		level.Carry(1.6f, 3.6f);
 		Transform spotlight = level.Player.transform.Find("Spotlight");
 		Assert.True(spotlight.gameObject.activeSelf);
 		Assert.False(level.Camera.GetComponents<AudioSource>()[1].enabled);
@@ -157,9 +151,7 @@ public class JobTests
 		Level level = Play.Start();
 		level.Press("space", 5);
 		GameObject plug = level.Cable(1).transform.Find("PlugB").gameObject;
-		level.WalkTo(7.2f);
-		level.Press("e", 30);
-		level.InteractAt(8.5f);
+		level.Carry(7.2f, 8.5f);
 
 		var sIn = level.Get<ElectroSocketScript>("S_IN");
 		Assert.Contains("PlugIn", AudioSource.played);
@@ -186,9 +178,7 @@ public class JobTests
 		Level level = Play.Start();
 		Transform platform = level.Platform.transform.Find("Platform");
 		level.Press("space", 5);
-		level.WalkTo(16.7f);
-		level.Press("e", 30);
-		level.InteractAt(18);
+		level.Carry(16.7f, 18);
 		level.Play("-", 120);
 
 		Assert.Equal(2, platform.localPosition.y, 3);
@@ -208,9 +198,7 @@ public class JobTests
 	{
 		Level level = Play.Start();
 		level.Press("space", 5);
-		level.WalkTo(16.7f);
-		level.Press("e", 30);
-		level.InteractAt(19.5f);
+		level.Carry(16.7f, 19.5f);
 		level.Play("-", 150);
 		Assert.Equal(29, level.TrapDoor.X(), 3);
 		Assert.Equal("PlatformOn", level.TrapDoor.GetComponent<SpriteRenderer>().sprite.name);

@@ -58,19 +58,21 @@ public static class Play
 		return writer.ToString();
 	}
 
+	// Picks up what is in reach at x "from" and carries it to "to", pressing Interact there.
+	public static void Carry(this Level level, float from, float to)
+	{
+		level.WalkTo(from);
+		level.Press("e", 30);
+		level.InteractAt(to);
+	}
+
 	// The main loop up to every bulb lit: first bulb seated, light on, G_OUT1 -> S_IN, second bulb
 	// seated in the socket that S_IN's chain feeds.
 	public static void LightEveryBulb(this Level level)
 	{
-		level.WalkTo(1.6f);
-		level.Press("e", 30);
-		level.InteractAt(3.6f);
+		level.Carry(1.6f, 3.6f);
 		level.Press("space", 5);
-		level.WalkTo(7.2f);
-		level.Press("e", 30);
-		level.InteractAt(8.5f);
-		level.WalkTo(15.1f);
-		level.Press("e", 30);
-		level.InteractAt(14.1f);
+		level.Carry(7.2f, 8.5f);
+		level.Carry(15.1f, 14.1f);
 	}
 }

@@ -101,9 +101,7 @@ public class PlayerRules
 	public void SecondBulbToAnOccupiedSocket_IsDropped()
 	{
 		Level level = Play.Start();
-		level.WalkTo(1.6f);
-		level.Press("e", 30);
-		level.InteractAt(3.6f);
+		level.Carry(1.6f, 3.6f);
 		level.WalkTo(15.1f);
 		level.Press("e", 30);
 		level.WalkTo(4.5f);
@@ -151,9 +149,7 @@ public class LightRules
 	public void DoorBeforeEveryBulbIsLit_DoesNothing()
 	{
 		Level level = Play.Start();
-		level.WalkTo(1.6f);
-		level.Press("e", 30);
-		level.InteractAt(3.6f);
+		level.Carry(1.6f, 3.6f);
 		level.Press("space", 5);
 		level.WalkTo(24.5f);
 		string output = Play.Output(() => level.Press("e", 10));

@@ -20,7 +20,6 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip;
-		public float weight;
 	}
 
 	public abstract class StateMachineBehaviour : Object
@@ -61,7 +60,7 @@ namespace UnityEngine
 
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
-			return new[] { new AnimatorClipInfo { clip = clip, weight = 1 } };
+			return new[] { new AnimatorClipInfo { clip = clip } };
 		}
 
 		public void Play(int stateNameHash, int layer, float normalizedTime)

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get { return 1f / 60f; } }
 		public static float timeScale { get; set; } = 1;
 		public static float deltaTime { get; internal set; }
-		public static float time { get; internal set; }
 		public static float realtimeSinceStartup { get { return frameCount * unscaledDeltaTime; } }
 		public static int frameCount { get; internal set; }
 	}
@@ -47,7 +46,6 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
-			Time.time += Time.deltaTime;
 
 			foreach (MonoBehaviour mb in Behaviours(false))
 			{
@@ -91,7 +89,6 @@ namespace UnityEngine
 			AudioSource.played.Clear();
 			SceneManagement.SceneManager.requested = null;
 			Time.timeScale = 1;
-			Time.time = 0;
 			Time.frameCount = 0;
 			fixedTime = 0;
 		}

@@ -34,10 +34,7 @@ namespace UnityEngine
 		static bool Down(string k) { return held.Contains(k) && !before.Contains(k); }
 		static bool Up(string k) { return !held.Contains(k) && before.Contains(k); }
 
-		public static bool GetKey(KeyCode key) { return held.Contains(KeyName(key)); }
 		public static bool GetKeyDown(KeyCode key) { return Down(KeyName(key)); }
-		public static bool GetKeyUp(KeyCode key) { return Up(KeyName(key)); }
-		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return held.Any(Down); } }
 
 		static ProjectSettings.Axis Axis(string name)

@@ -77,11 +77,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			return Engine.ActiveObjects().SelectMany(g => g.GetComponents<T>()).ToArray();
-		}
 	}
 
 	public sealed class GameObject : Object
@@ -92,7 +87,6 @@ namespace UnityEngine
 		string objectTag = "Untagged";
 		int objectLayer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -185,7 +179,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public string tag { get { return gameObject.tag; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
@@ -215,7 +209,7 @@ namespace UnityEngine
 	}
 
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8 }
+	public enum HideFlags { None = 0, HideInInspector = 2 }
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }

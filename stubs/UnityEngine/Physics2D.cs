@@ -23,8 +23,6 @@ namespace UnityEngine
 		public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
 		public RigidbodyConstraints2D constraints;
 
-		public Vector2 position { get { return transform.position; } set { MovePosition(value); } }
-
 		bool moved;
 
 		// The body is there at once, and its velocity does not move it on in this step.
@@ -66,8 +64,6 @@ namespace UnityEngine
 		internal virtual bool IsCircle { get { return false; } }
 		internal float Radius { get { return Extents.x; } }
 
-		public Bounds bounds { get { return new Bounds(Center, Extents * 2); } }
-
 		public int OverlapCollider(ContactFilter2D filter, Collider2D[] results)
 		{
 			int n = 0;
@@ -108,7 +104,6 @@ namespace UnityEngine
 	{
 		Vector2[][] paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-		public int pathCount { get { return paths.Length; } }
 		public Vector2[] GetPath(int index) { return (Vector2[])paths[index].Clone(); }
 		public void SetPath(int index, Vector2[] points)
 		{
@@ -154,10 +149,7 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public Collider2D collider;
-		public Collider2D otherCollider;
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
 		public Vector2 relativeVelocity;
 		public ContactPoint2D[] contacts;
 	}
@@ -167,8 +159,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Vector2 point;
 		public float distance;
-
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
@@ -223,8 +213,6 @@ namespace UnityEngine
 
 		public static bool GetIgnoreLayerCollision(int a, int b) { return ignoredLayers.Contains((a, b)); }
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, -1); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, -1); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			var best = new RaycastHit2D();
@@ -356,7 +344,6 @@ namespace UnityEngine
 			return new Collision2D
 			{
 				collider = other,
-				otherCollider = self,
 				relativeVelocity = relative,
 				contacts = new[] { new ContactPoint2D { point = point, normal = normal } }
 			};

@@ -22,8 +22,5 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine
 {
-	public class AsyncOperation
-	{
-		public bool isDone { get { return false; } }
-	}
+	public class AsyncOperation { }
 }

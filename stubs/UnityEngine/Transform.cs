@@ -17,7 +17,6 @@ namespace UnityEngine
 		public bool hasChanged { get; set; } = true;
 
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			Vector3 pos = position, euler = eulerAngles, scale = lossyScale;

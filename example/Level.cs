@@ -128,9 +128,6 @@ public class Level
 		manager.cableOn = Color.yellow;
 		manager.foreGround = Make("Foreground", null, 0, 0, "GameLayer");
 
-		Lights = Make("GlobalLightManager", null, 0, 0);
-		Lights.AddComponent<LightController>();
-
 		MakePlayer(ground);
 
 		// Light sockets: the first lit by the global light, the second fed by an O_IN socket.
@@ -169,6 +166,9 @@ public class Level
 			Highlight(bulb.transform);
 			Bulbs.Add(bulb);
 		}
+
+		Lights = Make("GlobalLightManager", null, 0, 0);
+		Lights.AddComponent<LightController>();
 
 		// Cables: the first plug of each sits in its socket from the start; the second cable's
 		// second plug too.

@@ -64,6 +64,7 @@ public class LightController : MonoBehaviour
             if (lSocketTransform != null)
             {
                 lightSockets.Add(lSocketTransform.GetComponent<LightSocketScript>());
+                if (lightSockets[lightSockets.Count - 1].global) staticLightSockets.Add(lightSockets[lightSockets.Count - 1]);
             }
         }
         // Applies the initial areOn value once so sockets and electro sockets match the Inspector

@@ -94,17 +94,16 @@ public class JobTests
 	{
 		Level level = Play.Start();
 		level.Press("space", 5);
-		level.Carry(7.2f, 8.5f);
-		GameObject bulb = level.Bulbs[1];
-		level.Carry(15.1f, 14.1f);
+		GameObject bulb = level.Bulbs[0];
+		level.Carry(1.6f, 3.6f);
 
-		Assert.Same(bulb, level.LightSockets[1].GetComponent<LightSocketScript>().bulbInside);
+		Assert.Same(bulb, level.LightSockets[0].GetComponent<LightSocketScript>().bulbInside);
 		Assert.True(bulb.GetComponent<BulbController>().isOn);
 		Assert.Contains("BulbIn", AudioSource.played);
 
-		level.WalkTo(15);
-		level.InteractAt(14.1f);
-		Assert.Null(level.LightSockets[1].GetComponent<LightSocketScript>().bulbInside);
+		level.WalkTo(5);
+		level.InteractAt(4.5f);
+		Assert.Null(level.LightSockets[0].GetComponent<LightSocketScript>().bulbInside);
 		Assert.False(bulb.GetComponent<BulbController>().isOn);
 		Assert.Same(bulb, level.Player.GetComponent<PlayerActions>().pickUp);
 	}

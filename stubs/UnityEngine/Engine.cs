@@ -24,7 +24,6 @@ namespace UnityEngine
 		static readonly List<Object> toDestroy = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 		static bool makingPrefab;
-		static int created;
 		static float fixedTime;
 
 		// A placeholder object kept out of the scene, for the scripts to Instantiate.
@@ -35,7 +34,6 @@ namespace UnityEngine
 			finally { makingPrefab = false; }
 		}
 
-		internal static int NextOrder() { return created++; }
 		internal static void Register(GameObject go) { if (!makingPrefab) scene.Add(go); }
 		internal static int RootIndex(Transform t) { return scene.Where(g => g.transform.parent == null).ToList().IndexOf(t.gameObject); }
 		internal static IEnumerable<GameObject> ActiveObjects() { return scene.Where(g => !g.destroyed && g.activeInHierarchy); }

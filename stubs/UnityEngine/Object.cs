@@ -82,7 +82,6 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal readonly int order = Engine.NextOrder();
 		bool active = true;
 		string objectTag = "Untagged";
 		int objectLayer;
@@ -107,8 +106,7 @@ namespace UnityEngine
 			get { return objectTag; }
 			set
 			{
-				if (!ProjectSettings.Tags.Contains(value)) throw new UnityException("Tag: " + value + " is not defined.");
-				objectTag = value;
+				objectTag = ProjectSettings.Tag(value);
 			}
 		}
 
@@ -170,7 +168,7 @@ namespace UnityEngine
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
-			if (!ProjectSettings.Tags.Contains(tag)) throw new UnityException("Tag: " + tag + " is not defined.");
+			ProjectSettings.Tag(tag);
 			return Engine.ActiveObjects().Where(g => g.tag == tag).ToArray();
 		}
 	}

@@ -57,6 +57,13 @@ namespace UnityEngine
 			}
 		}
 
+		// The tag when TagManager.asset or Unity defines it; Unity's error otherwise.
+		internal static string Tag(string tag)
+		{
+			if (!Tags.Contains(tag)) throw new UnityException("Tag: " + tag + " is not defined.");
+			return tag;
+		}
+
 		static string[] Keys(Dictionary<string, string> fields, params string[] names)
 		{
 			return names.Select(n => fields.TryGetValue(n, out string k) ? k : "").Where(k => k != "").ToArray();

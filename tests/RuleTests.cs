@@ -214,6 +214,14 @@ public class PathRules
 {
 	static Collider2D Node(PathMesh2DScript mesh, int i) { return mesh.GetComponents<CircleCollider2D>()[i]; }
 
+	// The level's path mesh, entered at its open foot with the stick along the first path.
+	static PathMesh2DScript EnteredAtTheFoot()
+	{
+		var mesh = Play.Start().PathMesh.GetComponent<PathMesh2DScript>();
+		mesh.EnterPath(null, new Vector2(-1, 1), Node(mesh, 0));
+		return mesh;
+	}
+
 	[Fact]
 	public void Entering_NeedsAnOpenNodeAndTheStickAlongAPath()
 	{
@@ -229,10 +237,8 @@ public class PathRules
 	[Fact]
 	public void AtAJunction_TheStickChoosesTheNextPath()
 	{
-		Level level = Play.Start();
-		var mesh = level.PathMesh.GetComponent<PathMesh2DScript>();
+		PathMesh2DScript mesh = EnteredAtTheFoot();
 		PathNode2D foot = mesh.pathNodes[0], junction = mesh.pathNodes[1], top = mesh.pathNodes[2];
-		mesh.EnterPath(null, new Vector2(-1, 1), Node(mesh, 0));
 
 		Assert.Same(mesh, mesh.ChoosePath(mesh, new Vector2(-1, 0), junction, foot));
 		Assert.Same(mesh.paths[1], mesh.currentPath);
@@ -245,10 +251,8 @@ public class PathRules
 	[Fact]
 	public void Leaving_NeedsAnOpenEndReachedAndTheStickPointingOut()
 	{
-		Level level = Play.Start();
-		var mesh = level.PathMesh.GetComponent<PathMesh2DScript>();
+		PathMesh2DScript mesh = EnteredAtTheFoot();
 		PathNode2D foot = mesh.pathNodes[0], junction = mesh.pathNodes[1], top = mesh.pathNodes[2];
-		mesh.EnterPath(null, new Vector2(-1, 1), Node(mesh, 0));
 		mesh.ChoosePath(mesh, new Vector2(-1, 0), junction, foot);
 
 		mesh.playerPos = 1;

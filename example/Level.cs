@@ -46,11 +46,11 @@ public class Level
 		Engine.Frame();
 	}
 
-	// Holds the keys ("d", "d+e", "-" for none) for a number of frames; stops early once a scene
-	// is asked for.
+	// Holds the keys ("d", "d+e", "d+[+]", "-" for none) for a number of frames; stops early once
+	// a scene is asked for. The '+' inside the key name "[+]" joins nothing.
 	public void Play(string keys, int frames)
 	{
-		string[] held = keys == "-" ? new string[0] : keys.Split('+');
+		string[] held = keys == "-" ? new string[0] : System.Text.RegularExpressions.Regex.Split(keys, @"(?<!\[)\+(?!\])");
 		for (int i = 0; i < frames && SceneManager.requested == null; i++) Step(held);
 	}
 
@@ -267,6 +267,7 @@ public class Level
 		Player.AddComponent<Animator>().AddBehaviour(new ResetAnimState(), 8, 9, 10, 11, 12, 13);
 
 		var state = Player.AddComponent<PlayerState>();
+		state.invincible = false;
 		string[] clips = { "Clip0", "Clip1", "Land", "Pickup", "Drop", "PlugIn", "PlugOut", "BulbIn", "BulbOut" };
 		state.myClips = clips.Select(Sound).ToArray();
 		state.StepSounds = Enumerable.Range(1, 10).Select(i => Sound("Step" + i)).ToArray();

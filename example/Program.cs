@@ -76,8 +76,10 @@ public static class Program
 		parts.Add("platform " + F(level.Platform.transform.Find("Platform").localPosition.y));
 		parts.Add("trapdoor " + F(level.TrapDoor.transform.position.x));
 		var door = level.Door.GetComponent<DoorScript>();
+		parts.Add("enemy " + (level.Enemy != null ? "there" : "gone"));
 		parts.Add("door " + (level.Door.GetComponent<SpriteRenderer>().sprite == door.openSprite ? "open" : "closed"));
 		var manager = level.GameManager.GetComponent<GameManagerScript>();
+		parts.Add("reset prompt " + (cam.Find("Reset").GetComponent<SpriteRenderer>().enabled ? "shown" : "hidden"));
 		parts.Add("time " + Time.timeScale + (manager.gamePaused ? " paused" : ""));
 		parts.Add("gui \"" + level.Gui.GetComponent<GUIManager>().derText.text + "\"");
 		parts.Add("sounds " + Or(string.Join(" ", AudioSource.played.GroupBy(n => n).Select(g => g.Count() > 1 ? g.Key + "x" + g.Count() : g.Key)), "-"));

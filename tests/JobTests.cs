@@ -255,7 +255,6 @@ public class JobTests
 	public void WinOpensTheDoor()
 	{
 		Level level = Play.Start();
-		level.Player.GetComponent<PlayerState>().invincible = false;
 		string output = Play.Output(() => level.LightEveryBulb());
 		Assert.Contains("Win", output);
 		level.Play("-", 60);
@@ -310,7 +309,6 @@ public class JobTests
 	{
 		Level level = Play.Start();
 		var state = level.Player.GetComponent<PlayerState>();
-		state.invincible = false;
 		state.currentHP = 0.05f;
 		level.WalkTo(-1.5f);
 		level.Play("-", 2);

@@ -30,10 +30,11 @@ public static class Play
 		level.Step();
 	}
 
-	// The key for one frame, then frames with none so that an action animation can end.
+	// The key for one frame, as the key script holds it, then frames with none so that an action
+	// animation can end.
 	public static void Press(this Level level, string key, int wait = 60)
 	{
-		level.Step(key);
+		level.Play(key, 1);
 		level.Play("-", wait);
 	}
 

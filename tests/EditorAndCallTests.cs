@@ -8,7 +8,8 @@ using Xunit;
 /// </summary>
 public class EditorMessageTests
 {
-	static GameObject Stair(Vector3 end)
+	// A stair from (2, 0) to its end point, for Path's editor message and public calls.
+	internal static GameObject Stair(Vector3 end)
 	{
 		var stair = new GameObject("Stair");
 		stair.transform.position = new Vector3(2, 0, 0);
@@ -168,12 +169,7 @@ public class PublicCallTests
 	public void Path_DirectionLengthAndNodeCollision()
 	{
 		Level level = Play.Start();
-		var stair = new GameObject("Stair");
-		stair.transform.position = new Vector3(2, 0, 0);
-		stair.AddComponent<LineRenderer>();
-		new GameObject("End").transform.SetParent(stair.transform, false);
-		stair.transform.GetChild(0).localPosition = new Vector3(3, 4, 0);
-		var path = stair.AddComponent<Path>();
+		var path = EditorMessageTests.Stair(new Vector3(3, 4, 0)).GetComponent<Path>();
 		var agent = new GameObject("Agent");
 		agent.AddComponent<Rigidbody2D>();
 		var script = agent.AddComponent<StairAgent>();

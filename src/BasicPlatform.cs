@@ -82,6 +82,19 @@ public class BasicPlatform : MonoBehaviour {
     private string nodeIconOff = "MoveTool On";
     private string nodeIconOn = "MoveTool";
 
+	// Key presses are read every frame here, as a physics step does not run on every frame.
+	void Update () {
+		if (triggerMode == TriggerMode.external && powered) {
+			if (Input.GetKeyDown (KeyCode.Keypad2)) {
+				SetNode(0);
+			} else if (Input.GetKeyDown (KeyCode.Keypad5)) {
+				SetNode(1);
+			} else if (Input.GetKeyDown (KeyCode.Keypad8)) {
+				SetNode(2);
+			}
+		}
+	}
+
 	void FixedUpdate () {
 
         if (!initialized)
@@ -97,18 +110,6 @@ public class BasicPlatform : MonoBehaviour {
 
         switch (triggerMode)
 		{
-        case TriggerMode.external:
-				if (powered) {
-					if (Input.GetKeyDown (KeyCode.Keypad2)) {
-                        SetNode(0);
-					} else if (Input.GetKeyDown (KeyCode.Keypad5)) {
-                        SetNode(1);
-					} else if (Input.GetKeyDown (KeyCode.Keypad8)) {
-                        SetNode(2);
-					}
-				}
-				break;
-            
         case TriggerMode.binary:
             if (changed && powerControl)
             {
@@ -272,9 +273,7 @@ public class BasicPlatform : MonoBehaviour {
         fx.GetComponent<SpriteRenderer>().enabled = true;
 
         Stop(true);
-        // Random.Range with int bounds excludes the upper bound, so this always picks
-        // failSounds[1].
-        GetComponents<AudioSource>()[0].PlayOneShot(failSounds[Random.Range(1, 2)]);
+        GetComponents<AudioSource>()[0].PlayOneShot(failSounds[Random.Range(0, failSounds.Length)]);
         GetComponents<AudioSource>()[1].Play();
         // Clearing powerControl makes the platform fall back; it is restored only once it is down
         // and a power change has been flagged.
@@ -339,7 +338,6 @@ public class BasicPlatform : MonoBehaviour {
     public void ChangeColor(bool isOn)
     {
         Transform joints = transform.Find("Joints");
-        if (!connection) { return; }
         platform.GetComponent<SpriteRenderer>().sprite = !isOn ? platformOff : platformOn;
         if (connection) {
             connection.GetComponent<LineRenderer>().startColor = !isOn ? connectionOff : connectionOn;

@@ -65,6 +65,7 @@ public class Path : MonoBehaviour {
 					if (smallestAngle > Vector2.Angle (dirV 
 						, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)) 
 						)) {
+						smallestAngle = Vector2.Angle (dirV, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)));
 						directionX = j;
 						directionY = z;
 					}
@@ -116,6 +117,7 @@ public class Path : MonoBehaviour {
 				if (smallestAngle > Vector2.Angle (dirV
 					, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)) 
 					)) {
+					smallestAngle = Vector2.Angle (dirV, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)));
 					directionX = j;
 					directionY = z;
 				}
@@ -144,7 +146,7 @@ public class Path : MonoBehaviour {
 			// width and no steps.
 			while( width >= minTileWidth){
 				
-				GameObject step = Instantiate (stepObject, (Vector2)transform.position + new Vector2(width, dirV.y/width), transform.rotation);
+				GameObject step = Instantiate (stepObject, (Vector2)transform.position + new Vector2(width, dirV.y * width / dirV.x), transform.rotation);
 				step.transform.localScale *= minTileWidth;
 				step.transform.parent = this.transform;
 				width -= minTileWidth;

@@ -284,7 +284,7 @@ public class PathMesh2DScript : MonoBehaviour {
 
 	/// <summary>
 	/// Exit needs input pointing away from otherNode, e.g. left at a node whose only path runs
-	/// right; a matching x alone also counts, and the node must be open.
+	/// right; a matching non-zero x alone also counts, and the node must be open.
 	/// </summary>
 	public bool CheckExit(Vector2 control, PathNode2D node, PathNode2D otherNode) {
 		Vector2 dir = GetPosition(otherNode) - GetPosition(node);
@@ -293,9 +293,10 @@ public class PathMesh2DScript : MonoBehaviour {
 			dir.y != 0 ? dir.y/Mathf.Abs(dir.y) : 0
 			);
 
-		// Comparing only x lets a diagonal stick press still leave along a horizontal axis.
+		// Comparing only x lets a diagonal stick press still leave along a horizontal axis; a
+		// vertical path has no x to match.
 		bool inDirection = (control == -dir);
-		if (!inDirection) {
+		if (!inDirection && dir.x != 0) {
 			inDirection = (control.x == -dir.x);
 		}
 
@@ -338,11 +339,11 @@ public class PathMesh2DScript : MonoBehaviour {
 				if (node == pathNodes[path.nodeA]) {
 					dirs.Add(pathNodes[path.nodeB].position - node.position);
 					names.Add(node.name);
-					Debug.DrawRay(GetPosition(node), GetPosition(node) + dirs[dirs.Count - 1].normalized * 10f);
+					Debug.DrawRay(GetPosition(node), dirs[dirs.Count - 1].normalized * 10f);
 				} else if (node == pathNodes[path.nodeB]) {
 					dirs.Add(pathNodes[path.nodeA].position - node.position);
 					names.Add(node.name);
-					Debug.DrawRay(GetPosition(node), GetPosition(node) + dirs[dirs.Count - 1].normalized * 10f);
+					Debug.DrawRay(GetPosition(node), dirs[dirs.Count - 1].normalized * 10f);
 				}
 			}
 
@@ -362,12 +363,12 @@ public class PathMesh2DScript : MonoBehaviour {
 					dir.y != 0 ? dir.y/Mathf.Abs(dir.y) : 0
 					);
 
-				// An exact sign match wins; otherwise the last path whose x sign matches is used
-				// as a fallback.
+				// An exact sign match wins; otherwise the last path whose non-zero x sign matches
+				// is used as a fallback.
 				if (dir == control) {
 					control_p = connPaths[i];
 				}
-				if (dir.x == control.x) {
+				if (dir.x != 0 && dir.x == control.x) {
 					control2_p = connPaths[i];
 				}
 			}
@@ -449,7 +450,7 @@ public class PathMesh2DScript : MonoBehaviour {
 				);
 			if (dir == control) {
 				control_p = connPaths[i];
-			} else if (dir.x == control.x) {
+			} else if (dir.x != 0 && dir.x == control.x) {
 				control2_p = connPaths[i];
 			}
 		}

@@ -36,7 +36,7 @@ public class TrapDoor : MonoBehaviour {
 		}
 		else if (!powered) {
 			if (movedAmount > 0) {
-				movedAmount -= Time.deltaTime * moveSpeed;
+				movedAmount = Mathf.Max(movedAmount - Time.deltaTime * moveSpeed, 0);
 			} else {
 				movedAmount = 0;
 			}

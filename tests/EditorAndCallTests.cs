@@ -38,6 +38,8 @@ public class EditorMessageTests
 		Assert.Equal(side, path.endPoint.localPosition.y, 3);
 		Assert.Equal(path.endPoint.position.x, stair.GetComponent<LineRenderer>().GetPosition(1).x, 3);
 		Assert.Equal(2, stair.transform.Cast<Transform>().Count(t => t.name == "Step(Clone)"));
+		foreach (Transform step in stair.transform.Cast<Transform>().Where(t => t.name == "Step(Clone)"))
+			Assert.Equal(step.localPosition.x, step.localPosition.y, 3);
 	}
 
 	[Fact]

@@ -185,7 +185,7 @@ public class PlatformRules
 			level.Play("-", 40);
 		});
 		Assert.Equal(stops ? 1 : 0, output.Split('\n').Count(line => line == "BUMB"));
-		Assert.Equal(stops, AudioSource.played.Contains("Fail2"));
+		Assert.Equal(stops, AudioSource.played.Any(clip => clip.StartsWith("Fail")));
 		Assert.Equal(!stops, level.Platform.GetComponent<BasicPlatform>().powerControl);
 		level.Play("-", 100);
 		Assert.Equal(stops ? 0 : 2, platform.localPosition.y, 3);
@@ -207,6 +207,11 @@ public class PlatformRules
 		Assert.Equal(3, platform.localPosition.y, 3);
 		level.Press("[2]", 200);
 		Assert.Equal(0, platform.localPosition.y, 3);
+
+		// At half speed a physics step runs every second frame only; the press still counts.
+		level.Press("[-]", 1);
+		level.Press("[5]", 300);
+		Assert.Equal(2, platform.localPosition.y, 3);
 	}
 }
 
@@ -220,6 +225,15 @@ public class PathRules
 		var mesh = Play.Start().PathMesh.GetComponent<PathMesh2DScript>();
 		mesh.EnterPath(null, new Vector2(-1, 1), Node(mesh, 0));
 		return mesh;
+	}
+
+	// A third, vertical path from the junction up to an open end.
+	static PathNode2D AddLadderPath(PathMesh2DScript mesh)
+	{
+		var up = new PathNode2D(new Vector2(2, 4), "Up") { indexId = 3, open = true };
+		mesh.pathNodes.Add(up);
+		mesh.paths.Add(new Path2D(1, 3));
+		return up;
 	}
 
 	[Fact]
@@ -240,6 +254,8 @@ public class PathRules
 		PathMesh2DScript mesh = EnteredAtTheFoot();
 		PathNode2D foot = mesh.pathNodes[0], junction = mesh.pathNodes[1], top = mesh.pathNodes[2];
 
+		AddLadderPath(mesh);
+		Assert.Null(mesh.ChoosePath(mesh, Vector2.zero, junction, foot));
 		Assert.Same(mesh, mesh.ChoosePath(mesh, new Vector2(-1, 0), junction, foot));
 		Assert.Same(mesh.paths[1], mesh.currentPath);
 		Assert.Null(mesh.ChoosePath(mesh, new Vector2(-1, 0), junction, top));
@@ -261,6 +277,11 @@ public class PathRules
 		Assert.True(mesh.CheckExit(new Vector2(-1, 0), top, junction));
 		Assert.False(mesh.CheckExit(new Vector2(1, 0), top, junction));
 		Assert.False(mesh.CheckExit(new Vector2(-1, 1), junction, foot));
+
+		PathNode2D up = AddLadderPath(mesh);
+		mesh.ChoosePath(mesh, new Vector2(0, 1), junction, top);
+		Assert.False(mesh.CheckExit(Vector2.zero, up, junction));
+		Assert.True(mesh.CheckExit(new Vector2(0, 1), up, junction));
 	}
 }
 

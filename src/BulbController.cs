@@ -148,9 +148,9 @@ public class BulbController : MonoBehaviour
 				Debug.DrawLine(transform.position, (Vector2) transform.position + (rayLength * dir), new Color(1,1,0,rayVisibility));
 			}
 
-			// Checks spacing against the last array slot, which stays zero until filled, not
-			// against the point just added; a missed ray gives hit.point of zero.
-			if (place < outLine.Length && (outLine.Length == 0 || ((Vector2) outLine[outLine.Length - 1] - hit.point).magnitude >= sampleUnit))
+			// A hit is sampled when it lies at least sampleUnit from the point added last; a missed
+			// ray has no point.
+			if (hit && place < outLine.Length && (outLine.Length == 0 || ((Vector2) outLine[place - 1] - hit.point).magnitude >= sampleUnit))
 			{
 				outLine[place] = hit.point;
 				place++;

@@ -20,13 +20,12 @@ public class CableSound : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// doesCollide is refreshed by OnCollisionStay2D, so the source is removed on the first
-		// frame without ground contact, which lets the next hit play again.
+		// doesCollide is set by OnCollisionStay2D and cleared when the ground contact ends, so the
+		// source is removed then, which lets the next hit play again.
 		if (!doesCollide)
         {
             Destroy(GetComponent<AudioSource>());
         }
-        doesCollide = false;
 	}
 
     private void OnCollisionEnter2D(Collision2D coll)
@@ -64,6 +63,14 @@ public class CableSound : MonoBehaviour {
         if (coll.gameObject.tag == "Ground")
         {
             doesCollide = true;
+        }
+    }
+
+    void OnCollisionExit2D(Collision2D coll)
+    {
+        if (coll.gameObject.tag == "Ground")
+        {
+            doesCollide = false;
         }
     }
 }

@@ -56,17 +56,16 @@ public class ElectroCable : MonoBehaviour
         lineRenderer.startColor = cableColorOff;
         lineRenderer.endColor = cableColorOff;
 
-        // Every pair of segments ignores each other; the layer is set inside the inner loop, so
-        // the last child never gets its layer.
+        // Every pair of segments ignores each other, and every segment gets the cable's layer.
         for(int i = 0; i < cable.childCount; i++)
         {
+            // Layer name depends on sibling index, e.g. the third cable uses "Cable3", which
+            // must exist in the project layers.
+            cable.GetChild(i).gameObject.layer = LayerMask.NameToLayer("Cable" + (transform.GetSiblingIndex()+1).ToString());
             for(int j = i+1; j < cable.childCount; j++)
             {
                 //Children Collision Inactive
                 Physics2D.IgnoreCollision(cable.GetChild(i).GetComponent<BoxCollider2D>(), cable.GetChild(j).GetComponent<BoxCollider2D>());
-                // Layer name depends on sibling index, e.g. the third cable uses "Cable3", which
-                // must exist in the project layers.
-                cable.GetChild(i).gameObject.layer = LayerMask.NameToLayer("Cable" + (transform.GetSiblingIndex()+1).ToString());
             }
         }
         
@@ -121,6 +120,8 @@ public class ElectroCable : MonoBehaviour
         // Debug lines only show while dragTime is zero; the bezier options draw nothing.
         if (showCurve && dragTime == 0)
         {
+            // Looked up here too, as the editor draws gizmos before Start has run.
+            Transform cable = transform.Find("Cable");
             Vector2 ctrpta;
             Vector2 ctrptb;
             Transform hingeA;

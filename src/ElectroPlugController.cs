@@ -112,7 +112,7 @@ public class ElectroPlugController : MonoBehaviour {
         {
             if(GetAnimState() == 0 || GetAnimState() == 2)
             {
-                SetAnimation(1);
+                SetAnimation(0);
             }
             else if(GetAnimState() == 1 || GetAnimState() == 3)
             {                
@@ -397,7 +397,6 @@ public class ElectroPlugController : MonoBehaviour {
                 AttachSegment(transform, cable.GetChild(0).GetComponent<Rigidbody2D>());
                 GetComponent<HingeJoint2D>().enabled = false;
                 GetComponent<DistanceJoint2D>().enabled = false;
-                AttachSegment(cable.GetChild(cable.childCount - 1), GetOtherPlug().GetComponent<Rigidbody2D>());
                 FlipJointsToB();
             }
         }
@@ -405,11 +404,10 @@ public class ElectroPlugController : MonoBehaviour {
         {
             if (GetComponent<HingeJoint2D>().enabled == false)
             {
-                // Both joints are switched off and back on around the rebind so the new connection
+                // Both joints are switched off and back on before the rebind so the new connection
                 // starts from the current positions.
                 GetComponent<HingeJoint2D>().enabled = false;
                 GetComponent<DistanceJoint2D>().enabled = false;
-                AttachSegment(cable.GetChild(0), GetOtherPlug().GetComponent<Rigidbody2D>());
                 GetComponent<HingeJoint2D>().enabled = true;
                 GetComponent<DistanceJoint2D>().enabled = true;
                 AttachSegment(transform, cable.GetChild(cable.childCount - 1).GetComponent<Rigidbody2D>());

@@ -144,6 +144,7 @@ public class GameManagerScript : MonoBehaviour {
 	{
 		int sortingLayerPlay = LayerMask.NameToLayer("Prop_Play");
 
+		if(!GameObject.Find("AllElectroCables")) return;
 		Transform allCables = GameObject.Find("AllElectroCables").transform;
 
 		// Cable i is placed on layer "Cable"+i, so each cable needs a matching layer; plugs go to

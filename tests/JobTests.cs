@@ -368,6 +368,8 @@ public class JobTests
 			segment.position = new Vector3(x, 2, 0);
 			level.Play("-", 2);
 			Assert.Null(segment.GetComponent<AudioSource>());
+			// The second hit at half speed: a physics step only every second frame.
+			level.Play("[-]", 1);
 		}
 	}
 

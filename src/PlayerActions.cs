@@ -137,8 +137,8 @@ public class PlayerActions : MonoBehaviour {
 
                                 else if(socket.GetComponent<LightSocketScript>() != null && pickUp.GetComponent<BulbController>() != null)
                                     if(socket.GetComponent<LightSocketScript>().bulbInside == null) {
-                                        // The bulb is not dropped here, so pickUp still refers to
-                                        // it after the socket takes it.
+                                        // The bulb is not dropped here; the socket's BulbIn clears
+                                        // pickUp when it takes it.
                                         GameObject bulb = pickUp;
                                         socket.SendMessage ("BulbIn", bulb);
                                         bulb.SendMessage ("Select", false);
@@ -161,6 +161,8 @@ public class PlayerActions : MonoBehaviour {
             case PlayerState.Motion.climb:
                 if (Input.GetAxis ("Interact") == 1 && interactButtonUp) {
                     if(interactionCoolDown == 0) {
+                        interactButtonUp = false;
+                        interactionCoolDown = interactionCoolDownTime;
                         StopInteraction ();
                     }
                 } break;
@@ -347,7 +349,7 @@ public class PlayerActions : MonoBehaviour {
             if(bulbToSelect != null) {
                 // A filled socket contributes its bulb, not itself, to the items in reach.
                 pickUpsInReach.Add(coll.gameObject.GetComponent<LightSocketScript>().bulbInside);
-                if(pickUp == null) coll.gameObject.SendMessage("Select", true);
+                if(pickUp == null) bulbToSelect.SendMessage("Select", true);
             } else if(pickUp != null) {
                 if(pickUp.GetComponent<BulbController>() != null) {
                     if(socket != null && socket.GetComponent<LightSocketScript>() != null) socket.SendMessage("Select", false);

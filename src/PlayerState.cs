@@ -128,9 +128,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    // Random.Range with ints excludes the upper bound, so only StepSounds[0..8]
-                    // ever play, never the tenth slot.
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     // Subtracting instead of zeroing keeps the overshoot, so steps stay on a 0.5 s
                     // rhythm regardless of frame rate.
                     stepTime -= maxStepTime;
@@ -144,7 +142,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     stepTime -= maxStepTime;
                 }
                 break;
@@ -156,7 +154,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     stepTime -= maxStepTime;
                 }
                 break;
@@ -168,7 +166,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     stepTime -= maxStepTime;
                 }
                 break;
@@ -180,8 +178,7 @@ public class PlayerState : MonoBehaviour {
                 break;
             case 8:
                 // clipName guards against replaying the one-shot every frame while the state
-                // lasts; it is never cleared, so the same action twice in a row plays its sound
-                // only once.
+                // lasts; SetAnimation clears it when a new state is set.
                 if ("Pickup" != clipName)
                 {
                     clipName = "Pickup";
@@ -231,7 +228,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     stepTime -= maxStepTime;
                 }
                 break;
@@ -244,7 +241,7 @@ public class PlayerState : MonoBehaviour {
                 }
                 else if (stepTime > maxStepTime)
                 {
-                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, 9)]);
+                    mySource.PlayOneShot(StepSounds[UnityEngine.Random.Range(0, StepSounds.Length)]);
                     stepTime -= maxStepTime;
                 }
                 break;
@@ -281,8 +278,8 @@ public class PlayerState : MonoBehaviour {
 
                 // Priority 0 always interrupts; priority 1 only after half a second; anything else
                 // waits for the clip to end.
-                if (priority == 0 || (priority == 1 && secs > .5))
-                    Freeze(false);
+                if (priority == 0 || (priority == 1 && secs > .5) || asi.normalizedTime >= 1)
+                    Freeze(System.Array.IndexOf(unInteruptableAnim, inter) >= 0);
                 else
                     return false;
             }
@@ -292,6 +289,7 @@ public class PlayerState : MonoBehaviour {
         if (state != inter)
         {
             animState = inter;
+            clipName = null;
             animator.SetInteger("PlayerMotion", inter);
         }
         return true;
@@ -404,9 +402,8 @@ public class PlayerState : MonoBehaviour {
         {
             if (coll.gameObject.tag == "Enemy")
             {
-                // Scaled by frame time, so one trigger entry takes only a small fraction of
-                // defaultDamage.
-                currentHP -= Time.deltaTime * defaultDamage;
+                // Each trigger entry takes defaultDamage once.
+                currentHP -= defaultDamage;
             }
             if (currentHP <= 0)
             {
@@ -444,7 +441,7 @@ public class PlayerState : MonoBehaviour {
     {
         // Uses the last Update's vertical velocity because contact has already zeroed the current
         // one.
-        if (coll.gameObject.tag == "Ground" && pVelocityY < landingSoundTreshold)
+        if (coll.gameObject.tag == "Ground" && Mathf.Abs(pVelocityY) > landingSoundTreshold)
         {
             mySource.PlayOneShot(myClips[2]);
         }

@@ -210,6 +210,8 @@ public class JobTests
 	public void LadderClimb()
 	{
 		Level level = Play.Start();
+		level.WalkTo(1.6f);
+		level.Press("e", 30);
 		level.WalkTo(-3.8f);
 		level.Play("w", 30);
 		var state = level.Player.GetComponent<PlayerState>();
@@ -221,7 +223,9 @@ public class JobTests
 		Assert.Equal(Color.yellow, level.Ladder.GetComponent<SpriteRenderer>().color);
 		Assert.True(level.Player.transform.position.y > 0.45f + 0.5f);
 
-		level.Press("e", 2);
+		// Interact held for several frames stops the climb only, and keeps the bulb carried.
+		level.Play("e", 5);
+		Assert.Same(level.Bulbs[0], level.Player.GetComponent<PlayerActions>().pickUp);
 		Assert.Equal(PlayerState.Motion.walk, state.motion);
 		Assert.Equal(RigidbodyType2D.Dynamic, level.Player.GetComponent<Rigidbody2D>().bodyType);
 		Assert.False(Physics2D.GetIgnoreLayerCollision(player, ground));
@@ -309,7 +313,7 @@ public class JobTests
 	{
 		Level level = Play.Start();
 		var state = level.Player.GetComponent<PlayerState>();
-		state.currentHP = 0.05f;
+		state.currentHP = state.defaultDamage;
 		level.WalkTo(-1.5f);
 		level.Play("-", 2);
 

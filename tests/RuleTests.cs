@@ -85,6 +85,11 @@ public class PlayerRules
 		Assert.True(state.SetAnimation(9, 1));
 		Assert.True(state.SetAnimation(6, 0));
 		Assert.False(state.frozen);
+
+		// Once the clip has played to its end, any request is taken.
+		Assert.True(state.SetAnimation(10, 1));
+		level.Player.GetComponent<Animator>().Play(10, 0, 1);
+		Assert.True(state.SetAnimation(2, 2));
 	}
 
 	[Fact]

@@ -62,10 +62,11 @@ public class Path : MonoBehaviour {
 				for ( int z = -1; z <= 1; z += 2) {
 					Gizmos.color = Color.white;
 					Gizmos.DrawLine (transform.position, (Vector2)transform.position + Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)) * dirV.magnitude );
-					if (smallestAngle > Vector2.Angle (dirV 
+					float diagonalAngle = Vector2.Angle (dirV 
 						, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)) 
-						)) {
-						smallestAngle = Vector2.Angle (dirV, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)));
+						);
+					if (smallestAngle > diagonalAngle) {
+						smallestAngle = diagonalAngle;
 						directionX = j;
 						directionY = z;
 					}
@@ -114,10 +115,11 @@ public class Path : MonoBehaviour {
 		for ( int j = -1; j <= 1; j += 2) {
 			for ( int z = -1; z <= 1; z += 2) {
 
-				if (smallestAngle > Vector2.Angle (dirV
+				float diagonalAngle = Vector2.Angle (dirV
 					, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)) 
-					)) {
-					smallestAngle = Vector2.Angle (dirV, Vector2.Scale (Rotate (Vector2.right , angle) , new Vector2(j , z)));
+					);
+				if (smallestAngle > diagonalAngle) {
+					smallestAngle = diagonalAngle;
 					directionX = j;
 					directionY = z;
 				}

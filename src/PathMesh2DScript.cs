@@ -380,17 +380,17 @@ public class PathMesh2DScript : MonoBehaviour {
 			}
 
 			if (control_p != null && control_p != currentPath) {
-				bool a;
+				bool closedDeadEnd;
 				
 				if (currentPath != null) {
 					// At a closed dead end of the current path the player stays on it instead of
 					// turning back.
-					a = ((node == pathNodes[currentPath.nodeA] || node == pathNodes[currentPath.nodeB]) && node.open == false && dirs.Count == 1);
+					closedDeadEnd = ((node == pathNodes[currentPath.nodeA] || node == pathNodes[currentPath.nodeB]) && node.open == false && dirs.Count == 1);
 				} else {
-					a = false;
+					closedDeadEnd = false;
 				}
 
-				if (!a) {
+				if (!closedDeadEnd) {
 					if (currentPath != null || node.open) {
 						currentPath = control_p;
 						
@@ -460,15 +460,15 @@ public class PathMesh2DScript : MonoBehaviour {
 		}
 
 		if (control_p != null && control_p != currentPath) {
-			bool a;
+			bool closedDeadEnd;
 
 			if (currentPath != null) {
-				a = ((playerNode == pathNodes[currentPath.nodeA] || playerNode == pathNodes[currentPath.nodeB]) && playerNode.open == false && dirs.Count == 1);
+				closedDeadEnd = ((playerNode == pathNodes[currentPath.nodeA] || playerNode == pathNodes[currentPath.nodeB]) && playerNode.open == false && dirs.Count == 1);
 			} else {
-				a = false;
+				closedDeadEnd = false;
 			}
 
-			if (!a) {
+			if (!closedDeadEnd) {
 				if (currentPath != null || playerNode.open) {
 					currentPath = control_p;
 

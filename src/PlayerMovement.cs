@@ -157,7 +157,7 @@ public class PlayerMovement : MonoBehaviour {
     }
 
     bool CableHoldBack() {
-        bool ball = false;
+        bool holdBack = false;
         if (playerState.path && GetComponent<DistanceJoint2D>() && GetComponent<DistanceJoint2D>().enabled) {
             var move = Input.GetAxisRaw("Horizontal");
             var nextPos = playerState.path.GetNextPlayerPos(move * climbSpeed);
@@ -171,10 +171,10 @@ public class PlayerMovement : MonoBehaviour {
             // Held back when the next path position would be farther from the joint's anchor than
             // the joint distance.
             if (((Vector2) anchor.position - nextPos).magnitude > dist) {
-                ball = true;
+                holdBack = true;
             }
         }
-        return ball;
+        return holdBack;
     }
 
     bool IsFreeFall() {

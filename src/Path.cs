@@ -47,7 +47,7 @@ public class Path : MonoBehaviour {
 
 	void OnDrawGizmos () {
 		
-		Vector2 dirV = (Vector2)(endPoint.position - transform.position);
+		Vector2 dirV = endPoint.position - transform.position;
 
 
 		if (endPoint.hasChanged) {
@@ -107,7 +107,7 @@ public class Path : MonoBehaviour {
 
 	void OnValidate () {
 
-		Vector2 dirV = (Vector2)(endPoint.position - transform.position);
+		Vector2 dirV = endPoint.position - transform.position;
 
 		float smallestAngle = angle;
 		int directionX = -1, directionY= 1;
@@ -135,7 +135,7 @@ public class Path : MonoBehaviour {
 
 		if (updateSteps) {
 
-			dirV = (Vector2)(endPoint.position - transform.position);
+			dirV = endPoint.position - transform.position;
 
 			float width = dirV.x;
 			// Removes steps from earlier rebuilds by their default clone name before spawning new

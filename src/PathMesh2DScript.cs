@@ -309,7 +309,6 @@ public class PathMesh2DScript : MonoBehaviour {
 	/// </summary>
 	public PathMesh2DScript EnterPath (PathMesh2DScript pathMesh, Vector2 control, Collider2D coll) {
 		if (pathMesh != this) {
-			coll = (CircleCollider2D) coll;
 			List<Vector2> dirs = new List<Vector2>();
 			List<string> names = new List<string>();
 			Path2D control_p = null;

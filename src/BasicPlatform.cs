@@ -193,8 +193,6 @@ public class BasicPlatform : MonoBehaviour {
 			}
         }
 
-            Bounds b = platform.GetComponent<SpriteRenderer>().bounds;
-
 
         {
             // h is how far the platform sits below this object; at h = 0.5 the outer polygon edge

@@ -192,16 +192,11 @@ public class ElectroCable : MonoBehaviour
         cableSegments = transform.Find("Cable");
         // Two extra slots hold the plug positions, e.g. 8 segments give 10 points.
         Vector3[] linePos = new Vector3[cableSegments.childCount + 2];
-        float x = 0;
-        float y = 0;
         // Every point uses renderLineLayer as z to set the line's depth.
         linePos[0] = new Vector3(plugA.transform.position.x, plugA.transform.position.y, renderLineLayer);
         for (int i = 0; i < cableSegments.childCount; i++)
         {
             linePos[i + 1] = new Vector3(cableSegments.GetChild(i).position.x, cableSegments.GetChild(i).position.y, renderLineLayer);
-            // These sums are never used.
-            x += cableSegments.GetChild(i).position.x;
-            y += cableSegments.GetChild(i).position.y;
         }
         linePos[cableSegments.childCount + 1] = new Vector3(plugB.transform.position.x, plugB.transform.position.y, renderLineLayer);
         GetComponent<LineRenderer>().SetPositions(linePos);

@@ -51,7 +51,6 @@ public class LightController : MonoBehaviour
 
         player = GameObject.Find("Player");
         playerState = player.GetComponent<PlayerState>();
-        Transform lightSocketsRoot = GameObject.Find("AllLightSockets").transform;
 
         lightSockets = new List<LightSocketScript>();
         staticLightSockets = new List<LightSocketScript>();

@@ -310,7 +310,6 @@ public class PathMesh2DScript : MonoBehaviour {
 	public PathMesh2DScript EnterPath (PathMesh2DScript pathMesh, Vector2 control, Collider2D coll) {
 		if (pathMesh != this) {
 			List<Vector2> dirs = new List<Vector2>();
-			List<string> names = new List<string>();
 			Path2D control_p = null;
 			Path2D control2_p = null;
 			
@@ -337,18 +336,12 @@ public class PathMesh2DScript : MonoBehaviour {
 			foreach (Path2D path in paths) {
 				if (node == pathNodes[path.nodeA]) {
 					dirs.Add(pathNodes[path.nodeB].position - node.position);
-					names.Add(node.name);
 					Debug.DrawRay(GetPosition(node), dirs[dirs.Count - 1].normalized * 10f);
 				} else if (node == pathNodes[path.nodeB]) {
 					dirs.Add(pathNodes[path.nodeA].position - node.position);
-					names.Add(node.name);
 					Debug.DrawRay(GetPosition(node), dirs[dirs.Count - 1].normalized * 10f);
 				}
 			}
-
-			string dstring = "PATHS: ";
-			foreach (string s in names)
-				dstring += s + ", ";
 
 			List<Path2D> connPaths = GetConnectedPaths(node);
 			
@@ -416,28 +409,19 @@ public class PathMesh2DScript : MonoBehaviour {
 	/// </summary>
 	public PathMesh2DScript ChoosePath (PathMesh2DScript pathMesh, Vector2 control, PathNode2D playerNode, PathNode2D otherNode) {
 		List<Vector2> dirs = new List<Vector2>();
-		List<string> names = new List<string>();
 		
 		Path2D control_p = null;
 		Path2D control2_p = null;
-
-		CircleCollider2D[] collList = GetComponents<CircleCollider2D>();
 
 		if (!playerNode.open && pathMesh == null) {return null;}
 
 		foreach (Path2D path in paths) {
 			if (playerNode == pathNodes[path.nodeA]) {
 				dirs.Add(pathNodes[path.nodeB].position - playerNode.position);
-				names.Add(pathNodes[path.nodeB].name);
 			} else if (playerNode == pathNodes[path.nodeB]) {
 				dirs.Add(pathNodes[path.nodeA].position - playerNode.position);
-				names.Add(pathNodes[path.nodeA].name);
 			}
 		}
-
-		string dstring = "PATHS: ";
-		foreach (string s in names)
-			dstring += s + ", ";
 
 		List<Path2D> connPaths = GetConnectedPaths(playerNode);
 		

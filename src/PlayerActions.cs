@@ -200,10 +200,9 @@ public class PlayerActions : MonoBehaviour {
         }
         for (int i = pickUpsInReach.Count - 1; i >= 0; i--)
         {
-            GameObject tmpI = pickUpsInReach[i];
-            if (tmpI.GetComponent<ElectroPlugController>() != null && tmpI.GetComponent<ElectroPlugController>().GetSocket() == null)
+            if (pickUpsInReach[i].GetComponent<ElectroPlugController>() != null && pickUpsInReach[i].GetComponent<ElectroPlugController>().GetSocket() == null)
             {
-                return tmpI;
+                return pickUpsInReach[i];
             }
         }
         for (int i = pickUpsInReach.Count - 1; i >= 0; i--)

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 20: the editor messages, sent to objects of the level as Unity's editor sends them.
+/// The editor messages, sent to objects of the level as Unity's editor sends them.
 /// </summary>
 public class EditorMessageTests
 {
@@ -157,7 +157,7 @@ public class EditorMessageTests
 }
 
 /// <summary>
-/// Job 21: the public calls, on objects of the level as a caller makes them.
+/// The public calls, on objects of the level as a caller makes them.
 /// </summary>
 public class PublicCallTests
 {

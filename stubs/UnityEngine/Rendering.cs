@@ -15,12 +15,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-
-		// A blank placeholder sprite fills one unit, scaled with the object.
-		public Bounds bounds
-		{
-			get { Vector3 s = transform.lossyScale; return new Bounds(transform.position, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z))); }
-		}
 	}
 
 	public class SpriteRenderer : Renderer
